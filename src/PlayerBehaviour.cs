@@ -163,7 +163,7 @@ public class PlayerBehaviour : MonoBehaviour
             Rotation();
         }
 
-        motion.y -= gravity * Time.deltaTime;
+        motion.y += gravity * Time.deltaTime;
 
         cc.Move(motion * Time.deltaTime);
 
