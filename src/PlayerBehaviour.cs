@@ -248,6 +248,7 @@ public class PlayerBehaviour : MonoBehaviour
             if(GameManager.Instance.redHasKey)
             {
                 currentChest.Open(this);
+                LeaveChest(currentChest);
                 SwapPlayerID();
                 GameManager.Instance.RemoveKey("red");
                 return;
@@ -258,6 +259,7 @@ public class PlayerBehaviour : MonoBehaviour
             if (GameManager.Instance.blueHasKey)
             {
                 currentChest.Open(this);
+                LeaveChest(currentChest);
                 SwapPlayerID();
                 GameManager.Instance.RemoveKey("blue");
                 return;
