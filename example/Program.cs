@@ -17,15 +17,15 @@ public static class Program
         Play(File.ReadAllLines(args[0]));
     }
 
-    /// <summary>Runs from the given scene until the game quits or the script's last line has passed.</summary>
+    /// <summary>Runs from the given scene until the game quits or the script's last line has passed; prints the
+    /// camera rig's place, and the time scale while the game is slowed, once a second.</summary>
     public static void Play(IEnumerable<string> script, int scene = 0)
     {
         var events = script.Select(line => line.Split('#')[0].Split(' ', StringSplitOptions.RemoveEmptyEntries))
             .Where(e => e.Length > 0).OrderBy(e => float.Parse(e[0])).ToList();
-        float end = events.Count == 0 ? 0 : float.Parse(events[events.Count - 1][0]);
         SceneManager.sceneBuilder = Scenes.Build;
         SceneManager.LoadScene(scene);
-        for (int next = 0, frame = 1; !Engine.quit && Time.unscaledTime <= end; frame++)
+        for (int next = 0, frame = 1; !Engine.quit && next < events.Count; frame++)
         {
             for (; next < events.Count && float.Parse(events[next][0]) <= Time.unscaledTime + 0.001f; next++)
             {
@@ -34,8 +34,9 @@ public static class Program
                 else ReInput.players.GetPlayer(int.Parse(e[1])).SetAction(e[2], float.Parse(e[3]));
             }
             Engine.Step();
-            if (frame % 60 == 0)
-                foreach (GameCamera rig in UnityEngine.Object.FindObjectsOfType<GameCamera>()) Engine.Print("camera rig at " + rig.transform.position);
+            if (frame % 60 != 0) continue;
+            foreach (GameCamera rig in UnityEngine.Object.FindObjectsOfType<GameCamera>()) Engine.Print("camera rig at " + rig.transform.position);
+            if (Time.timeScale < 1) Engine.Print($"time scale {Time.timeScale:0.00}");
         }
     }
 }
