@@ -11,7 +11,12 @@ namespace UnityEngine
         [SerializeField] private string objectName;
         internal bool destroyed;
 
-        public string name { get => objectName; set => objectName = value; }
+        /// <summary>A component's name is its object's.</summary>
+        public string name
+        {
+            get => this is Component c ? c.gameObject.name : objectName;
+            set { if (this is Component c) c.gameObject.name = value; else objectName = value; }
+        }
 
         // A destroyed object compares equal to null, as in Unity.
         public static bool operator ==(Object a, Object b) => a is null || a.destroyed ? b is null || b.destroyed : ReferenceEquals(a, b);
