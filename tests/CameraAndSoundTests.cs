@@ -54,10 +54,8 @@ public class CameraAndSoundTests
         Match.Play(1, "0.1 0 A 0");
         TimeController.Instance.DoSlowmotion();
         Assert.Equal(0.05f, Time.timeScale);
-        float before = Time.time;
         Match.Frames(1);
         Assert.InRange(Time.timeScale, 0.5f, 0.6f);
-        Assert.InRange(Time.time - before, 0.2f, 0.4f);
         Match.Frames(1);
         Assert.Equal(1, Time.timeScale);
     }

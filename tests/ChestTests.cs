@@ -160,8 +160,9 @@ public class ChestTests
         PowerUpSpawner.Instance.DeletePowerUp();
         PowerUpSpawner.Instance.StopPowerUpSpawn();
         Assert.DoesNotContain(Match.Frames(12), l => l.Contains("spawn PowerUp_"));
+        PowerUpSpawner.Instance.instantSpawn = true;
         PowerUpSpawner.Instance.StartPowerUpSpawn();
-        Assert.Contains(Match.Frames(10.1f), l => l.Contains("spawn PowerUp_"));
+        Assert.Contains(Match.Frames(0.4f), l => l.Contains("spawn PowerUp_"));
     }
 
     [Fact]
