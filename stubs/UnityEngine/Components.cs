@@ -159,8 +159,6 @@ namespace UnityEngine
             Engine.Print($"sound {clip.name} volume {volume:0.##}{(loop ? " looping" : "")}");
         }
 
-        public void Stop() => startedAt = float.NaN;
-
         internal override void Enabled()
         {
             if (playOnAwake) Play();

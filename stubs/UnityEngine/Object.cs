@@ -82,7 +82,6 @@ namespace UnityEngine
 
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
-        public string tag => owner.tag;
         public T GetComponent<T>() => owner.GetComponent<T>();
         public bool CompareTag(string value) => owner.CompareTag(value);
 
