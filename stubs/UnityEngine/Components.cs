@@ -92,8 +92,7 @@ namespace UnityEngine
             foreach (var e in clip)
             {
                 if (e.time > from && e.time <= clipTime)
-                    foreach (MonoBehaviour mb in gameObject.components.OfType<MonoBehaviour>().ToList())
-                        if (e.argument == null) Engine.Send(mb, e.function); else Engine.Send(mb, e.function, e.argument);
+                    Engine.SendAll(gameObject, e.function, e.argument == null ? new object[0] : new[] { e.argument });
                 if (state != clip[0].state) return;
             }
             if (clipTime >= clip.Max(e => e.time) && state != "Normal") { state = "Normal"; clipTime = float.MaxValue; }

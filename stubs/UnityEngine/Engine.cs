@@ -140,7 +140,7 @@ namespace UnityEngine
                     if (!c.live) continue;
                     c.live = false;
                     if (!(c is MonoBehaviour mb)) continue;
-                    foreach (Coroutine co in routines) if (co.owner == mb && co.routine != null) co.done = true;
+                    mb.StopAllCoroutines();
                     if (mb.enabled) Send(mb, "OnDisable");
                 }
         }
@@ -170,8 +170,8 @@ namespace UnityEngine
             co.wakeAt = co.routine.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0;
         }
 
-        /// <summary>Calls a message by name on a script, private ones included, as Unity does; returns whether it has one.</summary>
-        internal static bool Send(MonoBehaviour mb, string message, params object[] args)
+        /// <summary>Calls a message by name on a script, private ones included, as Unity does, if it has one.</summary>
+        internal static void Send(MonoBehaviour mb, string message, params object[] args)
         {
             var key = (mb.GetType(), message + args.Length);
             if (!methods.TryGetValue(key, out MethodInfo m))
@@ -181,9 +181,13 @@ namespace UnityEngine
                         .FirstOrDefault(x => x.Name == message && x.GetParameters().Length == args.Length);
                 methods[key] = m;
             }
-            if (m == null) return false;
-            Run(() => m.Invoke(mb, args), mb.GetType().Name + "." + message);
-            return true;
+            if (m != null) Run(() => m.Invoke(mb, args), mb.GetType().Name + "." + message);
+        }
+
+        /// <summary>Sends a message to every script on the object.</summary>
+        internal static void SendAll(GameObject go, string message, params object[] args)
+        {
+            foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().ToList()) Send(mb, message, args);
         }
 
         /// <summary>An exception in a script is printed and the frame goes on, as in Unity.</summary>
@@ -212,8 +216,8 @@ namespace UnityEngine
 
         static void Touch((Collider a, Collider b) pair, string message)
         {
-            foreach (MonoBehaviour mb in pair.a.owner.components.OfType<MonoBehaviour>().ToList()) Send(mb, message, pair.b);
-            foreach (MonoBehaviour mb in pair.b.owner.components.OfType<MonoBehaviour>().ToList()) Send(mb, message, pair.a);
+            SendAll(pair.a.owner, message, pair.b);
+            SendAll(pair.b.owner, message, pair.a);
         }
 
         static bool Overlap(Collider a, Collider b)
