@@ -65,8 +65,9 @@ public class PowerUp : MonoBehaviour {
 
         Instantiate(collected, transform.position, Quaternion.identity);
 
-        // After Destroy, Unity makes the spawner's spawnedPowerUp compare equal to null, which
-        // lets its Update schedule the next spawn.
+        // DeletePowerUp returns this power-up's spot to the spawner's pool and clears its
+        // spawnedPowerUp, which lets its Update schedule the next spawn.
+        PowerUpSpawner.Instance.DeletePowerUp();
         Destroy(gameObject);
     }
 }

@@ -166,13 +166,18 @@ public class ChestTests
     }
 
     [Fact]
-    public void EachPowerUpKindHasItsEffectForTheCollectorsTeam()
+    public void EachPowerUpKindHasItsEffectForTheCollectorsTeamAndFreesItsSpot()
     {
         Match.Started();
-        PowerUpSpawner spawner = PowerUpSpawner.Instance;
-        Object.Instantiate(spawner.B_InstantScore, Vector3.zero, Quaternion.identity).Collect(3);
-        Object.Instantiate(spawner.B_InstantOpen, Vector3.zero, Quaternion.identity).Collect(0);
-        Object.Instantiate(spawner.B_ScoreMultiplier, Vector3.zero, Quaternion.identity).Collect(2);
+        PowerUpSpawner.Instance.instantSpawn = true;
+        Match.Frames(19.9f);
+        foreach ((PowerUp.PowerUpType type, int player) in new[] { (PowerUp.PowerUpType.B_InstantScore, 3), (PowerUp.PowerUpType.B_InstantOpen, 0), (PowerUp.PowerUpType.B_ScoreMultiplier, 2) })
+        {
+            Match.Frames(0.4f);
+            PowerUp powerUp = Match.One<PowerUp>();
+            powerUp.type = type;
+            powerUp.Collect(player);
+        }
         Match.Frames(0.1f);
         string[] log = Engine.log.ToArray();
         Assert.Equal((0, 2000), (GameManager.Instance.blueScore, GameManager.Instance.redScore));
@@ -183,5 +188,7 @@ public class ChestTests
         Assert.DoesNotContain(Match.Frames(14.7f), l => l.EndsWith("hide HUD/x2Red"));
         Assert.Contains(Match.Frames(0.3f), l => l.EndsWith("hide HUD/x2Red"));
         Assert.Equal(1, GameManager.Instance.redMultiplier);
+        Assert.Single(Object.FindObjectsOfType<PowerUp>());
+        Assert.DoesNotContain(Engine.log, l => l.Contains("exception"));
     }
 }
