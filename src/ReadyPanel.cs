@@ -55,6 +55,16 @@ public class ReadyPanel : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        // The players outlive the scene, so the handlers of those who have not pressed yet go
+        // with the panel.
+        for (int i = 0; i < playerInputs.Count; i++)
+        {
+            playerInputs[i].RemoveInputEventDelegate(GetButtonDown);
+        }
+    }
+
     IEnumerator Disable()
     {
         // The panel stays one second after the fourth press before the countdown panel appears.

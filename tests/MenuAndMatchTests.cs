@@ -31,6 +31,11 @@ public class MenuAndMatchTests
         log = Match.Frames(0.1f);
         Assert.Contains(log, l => l.EndsWith("hide ReadyPanel"));
         Assert.Contains(log, l => l.EndsWith("show CountdownPanel"));
+
+        Match.Play(1, "0.1 0 A 1", "0.2 0 A 0");
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+        Match.Frames(0.1f);
+        Assert.DoesNotContain(Match.Press(1, "A"), l => l.Contains("click") || l.Contains("exception"));
     }
 
     [Fact]

@@ -154,6 +154,7 @@ namespace UnityEngine
             root.transform.parentTransform?.children.Remove(root.transform);
             foreach (GameObject go in Tree(root).ToList())
             {
+                foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().Where(mb => mb.awoken).ToList()) Send(mb, "OnDestroy");
                 go.destroyed = true;
                 scene.Remove(go);
                 foreach (Component c in go.components) c.destroyed = true;
