@@ -158,7 +158,7 @@ public class PlayerBehaviour : MonoBehaviour
             smokeEmission.rateOverTime = 0;
 
         // Facing follows the left stick (input); rotationInput is not read here.
-        if (playerInput.GetAxis("LeftStickX") != 0f)
+        if (input.x != 0f || input.z != 0f)
         {
             Rotation();
         }
