@@ -30,6 +30,12 @@ public class CameraAndSoundTests
         Vector3 frustum = rig.CalculateCameraFrustrum(Vector3.zero);
         Assert.Equal(2 * 10 * Mathf.Tan(30 * Mathf.Deg2Rad), frustum.z, 3);
         Assert.Equal(frustum.z * 16 / 9, frustum.x, 3);
+
+        rig.multiplayer = false;
+        rig.CheckModifications();
+        Match.Frames(0.1f);
+        Assert.InRange((rig.transform.position - blue.position - Vector3.up * rig.zoom).magnitude, 0, 0.001f);
+        Assert.Equal(Mathf.Atan2(10, 6) * Mathf.Rad2Deg, cam.transform.eulerAngles.x, 3);
     }
 
     [Fact]

@@ -155,8 +155,8 @@ namespace SYBEZO
                 {
                     if (lastPlayerPos != players[0].position)
                     {
-                        mainPos = players[0].position + Vector3.up * zoom;
-                        this.transform.position = mainPos;
+                        mainPos = players[0].position;
+                        this.transform.position = mainPos + Vector3.up * zoom;
                     }
                 }
                                
