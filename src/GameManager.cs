@@ -36,6 +36,8 @@ public class GameManager : MonoBehaviour
 
     public int blueMultiplier = 1;
     public int redMultiplier = 1;
+    private Coroutine blueDoubler;
+    private Coroutine redDoubler;
 
     public static GameManager Instance
     {
@@ -156,20 +158,22 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A second doubler while one is active starts another 15 s coroutine; the first one to finish
-    /// resets the multiplier to 1 early.
+    /// A second doubler while one is active stops the first one's coroutine, so the doubling lasts
+    /// 15 s from the latest.
     /// </summary>
     public void MultiplyScore(string team)
     {
         if (team == "blue")
         {
             blueMultiplier = 2;
-            StartCoroutine(StartScoreMultiplier("blue"));
+            if (blueDoubler != null) StopCoroutine(blueDoubler);
+            blueDoubler = StartCoroutine(StartScoreMultiplier("blue"));
         }
         else if (team == "red")
         {
             redMultiplier = 2;
-            StartCoroutine(StartScoreMultiplier("red"));
+            if (redDoubler != null) StopCoroutine(redDoubler);
+            redDoubler = StartCoroutine(StartScoreMultiplier("red"));
         }
     }
 
