@@ -143,6 +143,9 @@ public class ChestSpawner : MonoBehaviour
     public void StopChestSpawn()
     {
         canSpawnChest = false;
+        // A pending spawn is cancelled too; StartChestSpawn lets Update schedule a new one.
+        StopCoroutine(coSpawn);
+        waiting = false;
     }
 
     /// <summary>

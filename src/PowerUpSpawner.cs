@@ -90,6 +90,9 @@ public class PowerUpSpawner : MonoBehaviour {
 	public void StopPowerUpSpawn()
 	{
 		canSpawnPowerUp = false;
+		// A pending spawn is cancelled too; StartPowerUpSpawn lets Update schedule a new one.
+		StopCoroutine(coSpawn);
+		waiting = false;
 	}
 
 	private void SelectPowerUp()
