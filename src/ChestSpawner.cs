@@ -117,9 +117,9 @@ public class ChestSpawner : MonoBehaviour
 
     public void ChangeDropRates(float _common, float _rare, float _epic, float _mega)
     {
-        // Exact float equality: sums like 0.1+0.2+0.3+0.4 may not equal 1 exactly and would reset
-        // to the initial rates.
-        if (_common+_rare+_epic+_mega == 1)
+        // Rates whose sum is 1 up to float rounding are taken; any other sum resets to the initial
+        // rates.
+        if (Mathf.Approximately(_common+_rare+_epic+_mega, 1))
         {
             commonChestDropRate = _common;
             rareChestDropRate = _rare;
