@@ -26,14 +26,13 @@ public class ChestTests
         string[] log = Match.Frames(1.5f);
         Assert.Equal(6.5f, blue.GetComponent<CharacterController>().velocity.magnitude, 3);
         Assert.Equal(90, blue.transform.eulerAngles.y, 3);
+        Assert.Contains(log, l => l.Contains("sound step"));
+        Assert.Contains(log, l => l.EndsWith("Blue/Smoke emission 30"));
+        Assert.Equal(new Vector3(4, 0, 0), Match.Character("Red").transform.position);
         ReInput.players.GetPlayer(0).SetAction("LeftStickX", 0);
         ReInput.players.GetPlayer(0).SetAction("LeftStickY", -1);
         Match.Frames(0.5f);
         Assert.Equal(180, blue.transform.eulerAngles.y, 3);
-        ReInput.players.GetPlayer(0).SetAction("LeftStickY", 0);
-        Assert.Contains(log, l => l.Contains("sound step"));
-        Assert.Contains(log, l => l.EndsWith("Blue/Smoke emission 30"));
-        Assert.Equal(new Vector3(4, 0, 0), Match.Character("Red").transform.position);
     }
 
     [Fact]
