@@ -52,7 +52,7 @@ namespace SYBEZO
             {
                 // Reads players[0] and players[1], so multiplayer needs at least two players in
                 // the list.
-                CalculcatePlayersDistance();
+                CalculatePlayersDistance();
 
                 Vector3 barycenter = CalculateBarycenter();
                 // Eases toward the barycenter; a higher delay follows faster.
@@ -93,7 +93,7 @@ namespace SYBEZO
         }
 
         //compute the distance between the two players
-        private void CalculcatePlayersDistance()
+        private void CalculatePlayersDistance()
         {
             playersDistance = new Vector3(Mathf.Abs(players[1].position.x - players[0].position.x), 0, Mathf.Abs(players[1].position.z - players[0].position.z));            
             playersDistanceFactor = playersDistance;
