@@ -129,7 +129,7 @@ public class Chest : MonoBehaviour
         GetComponent<BoxCollider>().enabled = false;
 
         anim.SetTrigger("Opened");
-        pressA.gameObject.SetActive(false);
+        pressA.SetActive(false);
         // Timings run back to back: 2.5 s after opening the chest disappears, then 2 s later it is
         // removed, 4.5 s in all.
         Invoke("Disappear", 2.5f);

@@ -122,7 +122,7 @@ public class PowerUpSpawner : MonoBehaviour {
     private void SelectSpawnLocation()
 	{
 		// Integer Range excludes its maximum. An empty list makes this index throw.
-		selectedLocation = spawnLocations[(Random.Range(0, spawnLocations.Count))];
+		selectedLocation = spawnLocations[Random.Range(0, spawnLocations.Count)];
 	}
 
 	IEnumerator SpawnPowerUpWithDelay(float _time)
